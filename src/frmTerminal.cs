@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Ports;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace SerialPortTerminal
@@ -36,6 +37,26 @@ namespace SerialPortTerminal
             EnableControls();
             
             comport.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
+            // Mono's SerialPort never raises DataReceived, so there a thread reads the port instead.
+            if (Type.GetType("Mono.Runtime") != null)
+                new Thread(PollPort) { IsBackground = true }.Start();
+            }
+        private void PollPort()
+            {
+            while (!IsDisposed)
+                {
+                try
+                    {
+                    if (comport.IsOpen && comport.BytesToRead > 0)
+                        port_DataReceived(comport, null);
+                    else
+                        Thread.Sleep(5);
+                    }
+                // Stop may close the port while its bytes are read.
+                catch (Exception) when (!comport.IsOpen)
+                    {
+                    }
+                }
             }
         private void SaveSettings()
             {
