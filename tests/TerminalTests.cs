@@ -98,7 +98,7 @@ namespace SerialPortTerminal.Tests
             foreach (string name in sendControls)
                 Assert.IsTrue(Ctl(name).Enabled, name);
 
-            typeof(frmTerminal).GetField("state", hidden).SetValue(form, 30);
+            SetField("state", 30);
             Click("buttonStart");
             Assert.IsFalse(port.IsOpen);
             Assert.AreEqual(0, Field("state"));
@@ -183,7 +183,7 @@ namespace SerialPortTerminal.Tests
 
             // A command sent just before the pause waits: the board's requests get 0x13.
             Ctl("textBoxSendCommand").Text = "AB";
-            typeof(frmTerminal).GetMethod("buttonSend_Click", hidden).Invoke(form, new object[] { null, null });
+            Call("buttonSend_Click", null, null);
             DateTime end = DateTime.Now.AddMilliseconds(300);
             while (DateTime.Now < end)
                 Application.DoEvents();
@@ -209,7 +209,7 @@ namespace SerialPortTerminal.Tests
             {
             Start();
             Ctl("textBoxTerminal").Text = "old";
-            typeof(frmTerminal).GetField("state", hidden).SetValue(form, 30);
+            SetField("state", 30);
             Click("buttonReset");
             Assert.AreEqual(0, Field("state"));
             Assert.AreEqual("", Ctl("textBoxTerminal").Text);
@@ -232,7 +232,7 @@ namespace SerialPortTerminal.Tests
             Click("buttonLogFile");
             // The port is closed, so Send File is off; its handler opens the file all the same.
             Answer(TempFile(".jcf", "one\n"));
-            typeof(frmTerminal).GetMethod("buttonSendFile_Click", hidden).Invoke(form, new object[] { null, null });
+            Call("buttonSendFile_Click", null, null);
             Ctl("comboBoxComPort").Text = name;
             form.Close();
             Assert.IsNull(((StreamWriter)Field("logfile")).BaseStream);
@@ -273,6 +273,16 @@ namespace SerialPortTerminal.Tests
             return typeof(frmTerminal).GetField(name, hidden).GetValue(form);
             }
 
+        private void SetField(string name, object value)
+            {
+            typeof(frmTerminal).GetField(name, hidden).SetValue(form, value);
+            }
+
+        private void Call(string method, params object[] args)
+            {
+            typeof(frmTerminal).GetMethod(method, hidden).Invoke(form, args);
+            }
+
         private static object Settings()
             {
             Type type = typeof(frmTerminal).Assembly.GetType("SerialPortTerminal.Properties.Settings");
@@ -281,9 +291,8 @@ namespace SerialPortTerminal.Tests
 
         private void Feed(params int[] bytes)
             {
-            MethodInfo receive = typeof(frmTerminal).GetMethod("receiveTask", hidden);
             foreach (int b in bytes)
-                receive.Invoke(form, new object[] { (char)b });
+                Call("receiveTask", (char)b);
             }
 
         private void Start()
