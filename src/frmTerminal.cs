@@ -138,9 +138,9 @@ namespace SerialPortTerminal
         // Display text
         public void Display(String msg)
             {
-            // Invoke is needed because this is reached from the serial receive thread. It blocks
-            // that thread until the UI thread has appended the text.
-            textBoxTerminal.Invoke(new EventHandler(delegate
+            // BeginInvoke is needed because this is reached from the serial receive thread. It does
+            // not block that thread, so closing the port never waits on the UI thread.
+            textBoxTerminal.BeginInvoke(new EventHandler(delegate
             {
                 textBoxTerminal.AppendText(msg);
                 textBoxTerminal.ScrollToCaret();
@@ -223,8 +223,12 @@ namespace SerialPortTerminal
                             // happen here, before the next request arrives.
                             if (index == (cmdlen + 1))
                                 {
-                                textBoxSendCommand.Clear();
-                                buttonSend.Enabled = textBoxSendCommand.Enabled = true;
+                                // Controls belong to the UI thread; a command file keeps them off.
+                                BeginInvoke(new EventHandler(delegate
+                                {
+                                    textBoxSendCommand.Clear();
+                                    buttonSend.Enabled = textBoxSendCommand.Enabled = !fprun;
+                                }));
                                 if (fplog && !pause)
                                     {
                                     logfile.Write("\r\nTransmitted: ");
@@ -254,8 +258,11 @@ namespace SerialPortTerminal
                                             logfile.Write("\r\n");
                                             logfile.Flush();
                                             }
-                                        textBoxSendCommand.Enabled = buttonSend.Enabled = true;
-                                        buttonSendFile.Enabled = true;
+                                        BeginInvoke(new EventHandler(delegate
+                                        {
+                                            textBoxSendCommand.Enabled = buttonSend.Enabled = true;
+                                            buttonSendFile.Enabled = true;
+                                        }));
                                         }
                                     }
                                 else
@@ -292,9 +299,12 @@ namespace SerialPortTerminal
                         if (!pause)
                             {
                             Display(rxbuf.ToString());
-                            textBoxSendCommand.Enabled = buttonSend.Enabled = true;
-                            buttonSendFile.Enabled = true;
-
+                            // Sending stays off while a command is still going out.
+                            BeginInvoke(new EventHandler(delegate
+                            {
+                                textBoxSendCommand.Enabled = buttonSend.Enabled = !cmd;
+                                buttonSendFile.Enabled = !cmd;
+                            }));
                             }
                         }
                     else
@@ -347,6 +357,8 @@ namespace SerialPortTerminal
         // Handle form closing to save settings
         private void frmTerminal_FormClosing(object sender, FormClosingEventArgs e)
             {
+            // The port closes first, so the receive thread no longer writes to the files.
+            comport.Close();
             SaveSettings();
             }
 
@@ -427,6 +439,8 @@ namespace SerialPortTerminal
             // FileNames is empty when the dialog is cancelled, so nothing is opened.
             if (logfiledlg.FileNames.Length > 0)
                 {
+                if (fplog)
+                    logfile.Close();
                 logfile = new StreamWriter(logfiledlg.FileName);
                 fplog = true;
                 buttonLogFile.Enabled = false;
@@ -447,9 +461,10 @@ namespace SerialPortTerminal
             else
                 {
                 buttonPause.Text = "&Pause";
-                textBoxSendCommand.Enabled = true;
-                buttonSend.Enabled = true;
-                buttonSendFile.Enabled = true;
+                // A command that is still going out keeps sending off.
+                textBoxSendCommand.Enabled = !cmd;
+                buttonSend.Enabled = !cmd;
+                buttonSendFile.Enabled = !cmd;
                 }
             pause = !pause;
 

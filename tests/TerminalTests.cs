@@ -123,11 +123,15 @@ namespace SerialPortTerminal.Tests
         [Test]
         public void SendACommand()
             {
+            // The receive thread leaves the controls to the window's own thread.
+            bool crossThread = false;
+            Ctl("buttonSend").EnabledChanged += delegate { crossThread |= form.InvokeRequired; };
             Start();
             Send("AB");
             WaitFor(() => Ctl("textBoxTerminal").Text == "AB\r\n");
             Assert.AreEqual("", Ctl("textBoxSendCommand").Text);
             Assert.IsTrue(Ctl("buttonSend").Enabled);
+            Assert.IsFalse(crossThread);
 
             // An empty box sends only '\r', and the board answers an empty line.
             Send("");
@@ -180,8 +184,13 @@ namespace SerialPortTerminal.Tests
             Assert.AreEqual("&Continue", Ctl("buttonPause").Text);
             for (int i = 0; i < 3; i++)
                 Assert.IsFalse(Ctl(sendControls[i]).Enabled, sendControls[i]);
+            Click("buttonPause");
+            Assert.AreEqual("&Pause", Ctl("buttonPause").Text);
+            for (int i = 0; i < 3; i++)
+                Assert.IsTrue(Ctl(sendControls[i]).Enabled, sendControls[i]);
 
             // A command sent just before the pause waits: the board's requests get 0x13.
+            Click("buttonPause");
             Ctl("textBoxSendCommand").Text = "AB";
             Call("buttonSend_Click", null, null);
             DateTime end = DateTime.Now.AddMilliseconds(300);
@@ -191,9 +200,6 @@ namespace SerialPortTerminal.Tests
             Assert.AreEqual("", Ctl("textBoxTerminal").Text);
 
             Click("buttonPause");
-            Assert.AreEqual("&Pause", Ctl("buttonPause").Text);
-            for (int i = 0; i < 3; i++)
-                Assert.IsTrue(Ctl(sendControls[i]).Enabled, sendControls[i]);
             WaitFor(() => Ctl("textBoxTerminal").Text == "AB\r\n");
 
             // A frame that arrives while paused is parsed but not shown.
@@ -293,6 +299,7 @@ namespace SerialPortTerminal.Tests
             {
             foreach (int b in bytes)
                 Call("receiveTask", (char)b);
+            Application.DoEvents();
             }
 
         private void Start()
