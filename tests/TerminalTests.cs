@@ -9,7 +9,7 @@ using NUnit.Framework;
 
 namespace SerialPortTerminal.Tests
     {
-    // Each job of the terminal, driven through its window against the board stand-in
+    // What the terminal does, driven through its window against the board stand-in
     // (stubs/board), with stubs/ptyline.so preloaded.
     [TestFixture]
     public class TerminalTests
